@@ -274,7 +274,7 @@ namespace HTTPReader
 		{
 			ConfigLib.Config.myConfig cfg=new ConfigLib.Config.myConfig(Application.StartupPath,HTTPReaderSettingsLib.SettingsParam.ParList);
 			
-			FTPUrlS=cfg.GetEl("ftpIp");
+			FTPUrlS=cfg.GetEl("ftpIP");
 			FTPUserS=cfg.GetEl("ftpUser");
 			FTPPswdS=cfg.GetEl("ftpPass");
 			FTPPortS=cfg.GetEl("ftpPort");
@@ -306,17 +306,25 @@ namespace HTTPReader
 			NetworkCredential netCred2=new NetworkCredential(FTPUserS,FTPPswdS);
 				
 			CredentialCache mCCRouter=new CredentialCache();
-			mCCRouter.Add(new Uri("http://" + RouterUrlS), "Basic", netCred);
+			mCCRouter.Add(new Uri(RouterPage()), "Basic", netCred);
 			mCCRouter.Add(new Uri("ftp://" + FTPUrlS), "Basic", netCred2);
 
 			WC=new WebClient();
 			WC.Credentials=mCCRouter;
-			FC=new FTPService.FtpClient(FTPUrlS,FTPUserS ,FTPPswdS);
+			FC=new FTPService.FtpClient(FTPUrlS+":"+FTPPortS,FTPUserS ,FTPPswdS);
 			textBox2.Text="";
 			listBox1.Items.Clear();
 
 			// Column header for the log rows that PollingThread appends.
 			listBox1.Items.Add("  Date\t       Time         IP           Changed");
+		}
+
+		/// <summary>
+		/// The router page's address, RouterPortS put after the host part of RouterUrlS.
+		/// </summary>
+		private string RouterPage()
+		{
+			return "http://" + RouterUrlS.Insert((RouterUrlS+"/").IndexOf("/"),":"+RouterPortS);
 		}
 
 		/// <summary>
@@ -331,7 +339,7 @@ namespace HTTPReader
 
 			try{ 
 					
-				pagedata=System.Text.Encoding.UTF8.GetString(WC.DownloadData("http://" + RouterUrlS));
+				pagedata=System.Text.Encoding.UTF8.GetString(WC.DownloadData(RouterPage()));
 
 				string mark=RouterMarkS;
 				int index=pagedata.IndexOf(mark);
@@ -362,8 +370,8 @@ namespace HTTPReader
 		}
 
 		/// <summary>
-		/// Writes the template with the address substituted to a file under c:/, uploads it into
-		/// FTPDirS, then deletes the local copy. Returns false and shows the window on any
+		/// Writes the template with the address substituted to a file in the temp folder, uploads
+		/// it into FTPDirS, then deletes the local copy. Returns false and shows the window on any
 		/// exception.
 		/// </summary>
 		private bool UpdateFTP(string cleanIP) 
@@ -386,7 +394,7 @@ namespace HTTPReader
 					+ " Http Server" + "</a><br>";
 				
 				StreamReader readme=new StreamReader(Application.StartupPath +"/template.txt");
-				StreamWriter read=new StreamWriter("c:/" +FTPFileS);
+				StreamWriter read=new StreamWriter(Path.GetTempPath() +FTPFileS);
 
 				string inp=readme.ReadToEnd();
 				readme.Close();
@@ -399,10 +407,10 @@ namespace HTTPReader
 				if (!FC.ExistDir(FTPDirS))
 					FC.MakeDir(FTPDirS);
 				FC.ChangeDir(FTPDirS);
-				FC.Upload("c:/" +FTPFileS);
+				FC.Upload(Path.GetTempPath() +FTPFileS);
 				FC.Close();
 
-				File.Delete("c:/"+FTPFileS);
+				File.Delete(Path.GetTempPath()+FTPFileS);
 				return true;
 			} 
 			catch(Exception E) 
@@ -557,8 +565,15 @@ namespace HTTPReader
 			PollingThreadStop();
 		}
 
+		/// <summary>
+		/// Writes the settings in use, in the order of SettingsParam.ParList, as ReadCfg reads them.
+		/// </summary>
 		private void menuItem2_Click(object sender, System.EventArgs e)
 		{
+			ConfigLib.Config.myConfig cfg=new ConfigLib.Config.myConfig(Application.StartupPath,HTTPReaderSettingsLib.SettingsParam.ParList);
+			string [] values={FTPUrlS,FTPUserS,FTPPswdS,FTPPortS,FTPFileS,FTPDirS,RouterUrlS,RouterUserS,
+								 RouterPswdS,RouterPortS,RouterMarkS,ModemIPIndexS,UsingRouter.ToString(),AutoStart.ToString()};
+			cfg.SetEl(HTTPReaderSettingsLib.SettingsParam.ParList,values);
 		}
 
 		private void menuItem4_Click(object sender, System.EventArgs e)

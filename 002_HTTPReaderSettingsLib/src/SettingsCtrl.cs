@@ -68,7 +68,7 @@ namespace HTTPReaderSettingsLib
 		public void ReadCfg()
 		{
 			myConfig config=new myConfig(Application.StartupPath, SettingsParam.ParList);
-			FTPIP.Text=config.GetEl("ftpIp");
+			FTPIP.Text=config.GetEl("ftpIP");
 			FTPUser.Text=config.GetEl("ftpUser");
 			FTPPswd.Text=config.GetEl("ftpPass");
 			FTPPort.Text=config.GetEl("ftpPort");
