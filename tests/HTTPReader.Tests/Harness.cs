@@ -41,6 +41,8 @@ public class Program : IDisposable
 	{
 		ftp.Kill();
 		router.Kill();
+		Directory.Delete(FtpRoot, true);
+		File.Delete(PageFile);
 		foreach (string name in new string[] { "router.ico", "template.txt", "settings.cfg" })
 			File.Delete(Path.Combine(Folder, name));
 	}

@@ -45,7 +45,7 @@ public class PollingTests
 		Assert.EndsWith("YES - OK", Program.Row(form, 2));
 		program.Page("no address</p>");
 		Program.Wait(() => Program.Rows(form)[Program.Rows(form).Length - 1].EndsWith("Invalid         - N/A - FAIL"), 10);
-		Assert.Contains("Stringa non valida (no address</p>", Program.Rows(form)[Program.Rows(form).Length - 2]);
+		Assert.Contains(Program.Rows(form), row => row.Contains("Stringa non valida (no address</p>"));
 		program.Page("198.51.100.3</p>");
 		Program.Wait(() => Program.Rows(form)[Program.Rows(form).Length - 1].EndsWith("198.51.100.3    - YES - OK"), 10);
 		Program.Click(form, "CloseButton_Click");

@@ -135,6 +135,7 @@ public class SettingsTests
 	{
 		program.Settings("AutoStart=True");
 		Form1 form = Program.Open();
+		Program.Row(form, 2);
 		Thread polling = Program.Get<Thread>(form, "Polling");
 		Program.Click(form, "CloseButton_Click");
 		Program.Wait(() => !polling.IsAlive, 10);

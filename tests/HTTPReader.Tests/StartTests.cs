@@ -17,6 +17,7 @@ public class StartTests
 		Assert.Equal("Rivo's Dynamic Server - Running", form.Text);
 		Assert.StartsWith("  Date", Program.Rows(form)[0]);
 		Assert.False(Program.Get<Button>(form, "StartButton").Enabled);
+		Program.Row(form, 2);
 		Program.Click(form, "CloseButton_Click");
 	}
 
