@@ -12,8 +12,6 @@ using HTTPReader;
 using HTTPReaderSettingsLib;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 /// <summary>
 /// The program reads its files from Application.StartupPath, which under the test host is the
 /// host's folder: the shipped files are copied there for the run. Starts the FTP server and the
