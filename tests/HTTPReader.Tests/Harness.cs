@@ -133,6 +133,12 @@ public class Program : IDisposable
 		return Rows(form)[count - 1];
 	}
 
+	/// <summary>Waits for the last row of the log to end with end.</summary>
+	public static void LastRow(Form1 form, string end)
+	{
+		Wait(() => Rows(form)[Rows(form).Length - 1].EndsWith(end), 10);
+	}
+
 	public static void Wait(Func<bool> done, int seconds)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);

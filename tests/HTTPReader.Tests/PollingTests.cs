@@ -30,7 +30,7 @@ public class PollingTests
 		Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "index.htm")));
 		Assert.EndsWith("198.51.100.1    -  NO - OK", Program.Row(form, 3));
 		program.Page("198.51.100.22</p>");
-		Program.Wait(() => Program.Rows(form)[Program.Rows(form).Length - 1].EndsWith("198.51.100.22   - YES - OK"), 10);
+		Program.LastRow(form, "198.51.100.22   - YES - OK");
 		Assert.Contains("198.51.100.22", File.ReadAllText(Path.Combine(program.FtpRoot, "up/index.htm")));
 		Program.Click(form, "CloseButton_Click");
 	}
@@ -44,10 +44,10 @@ public class PollingTests
 		Program.Click(form, "StartButton_Click");
 		Assert.EndsWith("YES - OK", Program.Row(form, 2));
 		program.Page("no address</p>");
-		Program.Wait(() => Program.Rows(form)[Program.Rows(form).Length - 1].EndsWith("Invalid         - N/A - FAIL"), 10);
+		Program.LastRow(form, "Invalid         - N/A - FAIL");
 		Assert.Contains(Program.Rows(form), row => row.Contains("Stringa non valida (no address</p>"));
 		program.Page("198.51.100.3</p>");
-		Program.Wait(() => Program.Rows(form)[Program.Rows(form).Length - 1].EndsWith("198.51.100.3    - YES - OK"), 10);
+		Program.LastRow(form, "198.51.100.3    - YES - OK");
 		Program.Click(form, "CloseButton_Click");
 	}
 
