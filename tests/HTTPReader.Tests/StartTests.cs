@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using ConfigLib.Config;
 using HTTPReader;
@@ -13,12 +14,16 @@ public class StartTests
 	public void StartsWithTheShippedSettings()
 	{
 		File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.cfg"), Path.Combine(Program.Folder, "settings.cfg"), true);
-		Form1 form = new Form1();
+		Form1 form = null;
+		Thread main = new Thread(delegate() { form = new Form1(); Application.Run(form); });
+		main.SetApartmentState(ApartmentState.STA);
+		main.Start();
+		Program.Wait(() => form != null && form.IsHandleCreated && Program.Rows(form).Length >= 2, 20);
 		Assert.Equal("Rivo's Dynamic Server - Running", form.Text);
 		Assert.StartsWith("  Date", Program.Rows(form)[0]);
 		Assert.False(Program.Get<Button>(form, "StartButton").Enabled);
-		Program.Row(form, 2);
-		Program.Click(form, "CloseButton_Click");
+		form.Invoke(new MethodInvoker(delegate() { Program.Click(form, "CloseButton_Click"); }));
+		Assert.True(main.Join(10000));
 	}
 
 	[Fact]
