@@ -57,6 +57,11 @@ namespace HTTPReader
 	private System.Windows.Forms.MenuItem menuItem4;
 	private System.Windows.Forms.MenuItem menuSettingsSave;
 	private System.Windows.Forms.MenuItem menuSettingsChange;
+
+	// The polling thread hands its changes to the window's controls to the window's thread
+	// through these and Invoke.
+	private delegate int AddRow(object row);
+	private delegate void SetText(string text);
 	
 		/// <summary>
 		/// Both flags default to true before ReadCfg overwrites them from the stored settings.
@@ -74,6 +79,8 @@ namespace HTTPReader
 			// client from them.
 			ReadCfg();
 			InitializeAll();
+			// Invoke needs the window's handle, which the polling thread may use before Run shows it.
+			CreateHandle();
 			if (AutoStart) PollingThreadStart();
 		}
 
@@ -296,6 +303,13 @@ namespace HTTPReader
 		private void InitializeAll() 
 		{
 			Text="Rivo's Dynamic Server - Running";
+			// The icons and WebClient of an earlier start are released before they are replaced.
+			if (WC!=null)
+			{
+				WC.Dispose();
+				notifyIcon1.Icon.Dispose();
+				Icon.Dispose();
+			}
 			notifyIcon1.Icon=new System.Drawing.Icon(Application.StartupPath+"\\router.ico");
 			this.Icon=new System.Drawing.Icon(Application.StartupPath+"\\router.ico");
 			Running=true;
@@ -343,6 +357,8 @@ namespace HTTPReader
 
 				string mark=RouterMarkS;
 				int index=pagedata.IndexOf(mark);
+				// A page without the marker holds no address.
+				if (index<0) throw new FormatException(mark);
 				// Takes 15 characters, the length of the longest dotted IPv4 address such as
 				// 255.255.255.255. A page that ends sooner throws and yields "Invalid".
 				ip2=pagedata.Substring(index+mark.Length,15);
@@ -350,20 +366,21 @@ namespace HTTPReader
 
 				len=ip2.IndexOf("<");
 				ip=ip2;
+				// The text before the first '<', or all 15 characters when there is none, must
+				// parse as an address; anything else throws into the catch below.
 				if (len>0)
 				{
-					// Parsing only validates the trimmed text; a malformed address throws into the
-					// catch below.
 					IPAddress checkingip=IPAddress.Parse(ip2.Remove(len,15-len));
 					ip=ip2.Remove(len,15-len);
 				}
+				else
+					IPAddress.Parse(ip2);
 
 			}
 			catch
 			{
-				listBox1.Items.Add(System.DateTime.Now.ToShortDateString() + " - " + System.DateTime.Now.ToLongTimeString() + " - " + "Stringa non valida ("+ip2+")");
-				Show();
-				WindowState=FormWindowState.Normal;			
+				Invoke(new AddRow(listBox1.Items.Add),new object[]{System.DateTime.Now.ToShortDateString() + " - " + System.DateTime.Now.ToLongTimeString() + " - " + "Stringa non valida ("+ip2+")"});
+				Invoke(new EventHandler(IconClick),new object[]{this,EventArgs.Empty});
 				ip="Invalid";
 			}
 			return ip;
@@ -394,10 +411,10 @@ namespace HTTPReader
 					+ " Http Server" + "</a><br>";
 				
 				StreamReader readme=new StreamReader(Application.StartupPath +"/template.txt");
-				StreamWriter read=new StreamWriter(Path.GetTempPath() +FTPFileS);
-
 				string inp=readme.ReadToEnd();
 				readme.Close();
+
+				StreamWriter read=new StreamWriter(Path.GetTempPath() +FTPFileS);
 				// Every occurrence of the placeholder XXX.XXX.XXX.XXX in template.txt is replaced.
 				read.Write(inp.Replace("XXX.XXX.XXX.XXX",cleanIP));
 				read.Close();
@@ -416,10 +433,12 @@ namespace HTTPReader
 			catch(Exception E) 
 			{
 			
-				textBox2.Text=E.Message.ToString();
+				Invoke(new MethodInvoker(textBox2.Clear));
+				Invoke(new SetText(textBox2.AppendText),new object[]{E.Message.ToString()});
 
-				Show();
-				WindowState=FormWindowState.Normal;			
+				Invoke(new EventHandler(IconClick),new object[]{this,EventArgs.Empty});
+				// A local copy left by a failed upload is removed too.
+				File.Delete(Path.GetTempPath()+FTPFileS);
 				return false;
 			}
 	
@@ -463,8 +482,7 @@ namespace HTTPReader
 						{
 							status="FAIL";
 							log="YES";
-							Show();
-							WindowState=FormWindowState.Normal;
+							Invoke(new EventHandler(IconClick),new object[]{this,EventArgs.Empty});
 						}
 					}
 				}
@@ -475,16 +493,17 @@ namespace HTTPReader
 				} 
 					
 				
-				listBox1.Items.Add(System.DateTime.Now.ToShortDateString() + " - " + System.DateTime.Now.ToLongTimeString() + 
-					" - " + cleanIP.PadRight(15,' ') +" - " + log.PadLeft(3,' ') + (" - " + status).PadLeft(5,' '));					
+				Invoke(new AddRow(listBox1.Items.Add),new object[]{System.DateTime.Now.ToShortDateString() + " - " + System.DateTime.Now.ToLongTimeString() + 
+					" - " + cleanIP.PadRight(15,' ') +" - " + log.PadLeft(3,' ') + (" - " + status).PadLeft(5,' ')});					
 
-				// Falls back to 50 seconds when the text box does not hold an integer. The box is
-				// read each pass, so an edit takes effect after the current sleep.
+				// Falls back to 50 seconds when the text box does not hold a whole number of seconds
+				// from 0 to 2147483. The box is read each pass, so an edit takes effect after the
+				// current sleep.
 				intPolling=1000*50;
 				try
-				{ intPolling=Convert.ToInt32(PollingInterval.Text)*1000; } 
+				{ intPolling=checked((int)Convert.ToUInt32(PollingInterval.Text)*1000); } 
 				catch
-				{ textBox2.Text+="PollingInterval is not valid"; }
+				{ Invoke(new SetText(textBox2.AppendText),new object[]{"PollingInterval is not valid"}); }
 				Thread.Sleep(intPolling);
 			}
 		}		

@@ -19,6 +19,8 @@ public class PollingTests
 	[Fact]
 	public void UploadsThePageWhenTheAddressChanges()
 	{
+		// The polling thread must leave the window's controls to the window's thread.
+		Control.CheckForIllegalCrossThreadCalls = true;
 		program.Settings("ftpDir=/up/");
 		program.Page("198.51.100.1</p>");
 		Form1 form = Program.Open();
@@ -33,6 +35,7 @@ public class PollingTests
 		Program.LastRow(form, "198.51.100.22   - YES - OK");
 		Assert.Contains("198.51.100.22", File.ReadAllText(Path.Combine(program.FtpRoot, "up/index.htm")));
 		Program.Click(form, "CloseButton_Click");
+		Control.CheckForIllegalCrossThreadCalls = false;
 	}
 
 	[Fact]
