@@ -370,7 +370,7 @@ namespace HTTPReader
 				// parse as an address; anything else throws into the catch below.
 				if (len>0)
 				{
-					IPAddress checkingip=IPAddress.Parse(ip2.Remove(len,15-len));
+					IPAddress.Parse(ip2.Remove(len,15-len));
 					ip=ip2.Remove(len,15-len);
 				}
 				else
@@ -434,7 +434,7 @@ namespace HTTPReader
 			{
 			
 				Invoke(new MethodInvoker(textBox2.Clear));
-				Invoke(new SetText(textBox2.AppendText),new object[]{E.Message.ToString()});
+				Invoke(new SetText(textBox2.AppendText),new object[]{E.Message});
 
 				Invoke(new EventHandler(IconClick),new object[]{this,EventArgs.Empty});
 				// A local copy left by a failed upload is removed too.

@@ -563,8 +563,7 @@ namespace HTTPReaderSettingsLib
 		private void radioButtonRouter_CheckedChanged(object sender, System.EventArgs e)
 		{
 		
-			bool temp=true;
-			this.ModemBox1.Enabled=this.ModemBox1.Enabled ^ temp;
+			this.ModemBox1.Enabled=!this.ModemBox1.Enabled;
 			this.RouterBox.Enabled=!this.ModemBox1.Enabled;
 		
 		}
