@@ -227,7 +227,7 @@ namespace HTTPReader
 			// 
 			this.menuSettingsSave.Index = 1;
 			this.menuSettingsSave.Text = "Save";
-			this.menuSettingsSave.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuSettingsSave.Click += new System.EventHandler(this.menuSettingsSave_Click);
 			// 
 			// menuItem3
 			// 
@@ -414,10 +414,10 @@ namespace HTTPReader
 				string inp=readme.ReadToEnd();
 				readme.Close();
 
-				StreamWriter read=new StreamWriter(Path.GetTempPath() +FTPFileS);
+				StreamWriter writer=new StreamWriter(Path.GetTempPath() +FTPFileS);
 				// Every occurrence of the placeholder XXX.XXX.XXX.XXX in template.txt is replaced.
-				read.Write(inp.Replace("XXX.XXX.XXX.XXX",cleanIP));
-				read.Close();
+				writer.Write(inp.Replace("XXX.XXX.XXX.XXX",cleanIP));
+				writer.Close();
 
 				FC.Login();
 				// The directory is created on first use so ChangeDir and Upload have a target.
@@ -587,7 +587,7 @@ namespace HTTPReader
 		/// <summary>
 		/// Writes the settings in use, in the order of SettingsParam.ParList, as ReadCfg reads them.
 		/// </summary>
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuSettingsSave_Click(object sender, System.EventArgs e)
 		{
 			ConfigLib.Config.myConfig cfg=new ConfigLib.Config.myConfig(Application.StartupPath,HTTPReaderSettingsLib.SettingsParam.ParList);
 			string [] values={FTPUrlS,FTPUserS,FTPPswdS,FTPPortS,FTPFileS,FTPDirS,RouterUrlS,RouterUserS,

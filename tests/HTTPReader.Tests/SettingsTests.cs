@@ -110,7 +110,7 @@ public class SettingsTests
 		program.Settings("ftpFile=running.htm", "UsingRouter=False");
 		Form1 form = new Form1();
 		program.Settings("ftpFile=other.htm");
-		Program.Click(form, "menuItem2_Click");
+		Program.Click(form, "menuSettingsSave_Click");
 		Assert.Equal("running.htm", Program.Stored("ftpFile"));
 		Assert.Equal("False", Program.Stored("UsingRouter"));
 		Assert.Equal(program.FtpPort.ToString(), Program.Stored("ftpPort"));
